@@ -13,7 +13,6 @@ using Autodesk.Civil.ApplicationServices;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.Interop;
 
-using Autodesk.AutoCAD.Interop.Common;
 
 
 using Autodesk.Civil;
