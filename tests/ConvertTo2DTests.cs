@@ -33,15 +33,19 @@ namespace CivilTools2013.Tests
             var baseline = new Baseline();
             baseline.MainBaselineFeatureLines.FeatureLineCollectionMap.Add(new FeatureLineCollection
             {
-                FeatureLine("ETW", P(0, 0, 5), P(10, 0, 5), P(20, 0, 5)),
+                FeatureLine("ETW", P(-10, 0, 5), P(0, 0, 5), P(10, 0, 5), P(20, 0, 5), P(30, 0, 5), P(40, 0, 5)),
                 FeatureLine("Daylight", P(0, 5, 3), P(10, 5, 3)),
             });
             corridor.Baselines.Add(baseline);
             var corridorBlock = new BlockReference();
             corridorBlock.Parts.AddRange(new Entity[]
             {
-                new Line(P(0, 0, 5), P(10, 0, 5)),
-                new Line(P(20, 0, 5), P(10, 0, 5)),
+                // Chained at either end of the first, whichever way each is drawn.
+                new Line(P(10, 0, 5), P(20, 0, 5)),
+                new Line(P(10, 0, 5), P(0, 0, 5)),
+                new Line(P(-10, 0, 5), P(0, 0, 5)),
+                new Line(P(20, 0, 5), P(30, 0, 5)),
+                new Line(P(40, 0, 5), P(30, 0, 5)),
                 new Line(P(0, 5, 3), P(10, 5, 3)),
                 // Its ends lie on two different feature lines: a slope mark.
                 new Line(P(0, 0, 5), P(0, 5, 3)),
@@ -92,7 +96,7 @@ namespace CivilTools2013.Tests
             Assert.Equal(0, Single<Polyline>(created, "2D_SURFACE_MINOR_CONTOURS").Elevation);
 
             Polyline edge = Single<Polyline>(created, "2D_CORRIDOR_ETW");
-            Assert.Equal(new[] { new Point2d(0, 0), new Point2d(10, 0), new Point2d(20, 0) }, Vertices(edge));
+            Assert.Equal(new[] { -10, 0, 10, 20, 30, 40 }.Select(x => new Point2d(x, 0)), Vertices(edge));
             Assert.Equal(new[] { new Point2d(0, 5), new Point2d(10, 5) }, Vertices(Single<Polyline>(created, "2D_CORRIDOR_Daylight")));
             Line slopeMark = Single<Line>(created, "2D_CORRIDOR_SVAHOVE_ZNACKY");
             Assert.Equal(P(0, 0, 0), slopeMark.StartPoint);

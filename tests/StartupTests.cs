@@ -9,16 +9,16 @@ namespace CivilTools2013.Tests
     public class StartupTests
     {
         [Theory]
-        [InlineData("00000405", "cs-CZ", "Povrch", "2D texty\ndo 3D")]
-        [InlineData("0000041b", "cs-CZ", "Povrch", "2D texty\ndo 3D")]
-        [InlineData("00000409", "en-US", "Surface", "2D texts\nto 3D")]
-        public void Initialize_SavesRibbonInTheKeyboardLayoutsLanguage(string layout, string culture, string panelText, string buttonText)
+        [InlineData("00000405", "2D_BODY", "Povrch", "2D texty\ndo 3D")]
+        [InlineData("0000041b", "2D_BODY", "Povrch", "2D texty\ndo 3D")]
+        [InlineData("00000409", "2D_POINTS", "Surface", "2D texts\nto 3D")]
+        public void Initialize_TakesTheKeyboardLayoutsLanguageAndSavesTheRibbon(string layout, string pointLayer, string panelText, string buttonText)
         {
             Plugin.Start(layout);
 
             var saved = new CustomizationSection(Path.Combine(Commands.installFolder, "CivilTools2013.cuix"));
             RibbonPanelSource panel = Commands.GetRibbonPanel(saved, "RBN_190_05991");
-            Assert.Equal(culture, Commands.currentCulture.Name);
+            Assert.Equal(pointLayer, Commands.resMan.GetString("CONVERT_TO2D_2D_BODY", Commands.currentCulture));
             Assert.Equal(panelText, panel.Text);
             Assert.Equal(buttonText, ((RibbonCommandButton)panel.FindItem("RBN_190_680FA")).Text);
         }
