@@ -54,8 +54,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool Equals(ObjectId other) => Database == other.Database && handle == other.handle;
         public override bool Equals(object obj) => obj is ObjectId && Equals((ObjectId)obj);
         public override int GetHashCode() => handle;
-        public static bool operator ==(ObjectId a, ObjectId b) => a.Equals(b);
-        public static bool operator !=(ObjectId a, ObjectId b) => !a.Equals(b);
     }
 
     public class ObjectIdCollection : List<ObjectId>
