@@ -110,6 +110,7 @@ namespace CivilTools2013
                                 pl.AddVertexAt(k, new Point2d(vertex.Position.X, vertex.Position.Y), 0.0, 0, 0);
                                 k++;
                             }
+                            pl.Closed = mp.Closed;
                             pl.Color = mp.Color;
                             pl.LayerId = AutoCadUtils.getLayer(Commands.resMan.GetString("CONVERT_TO2D_2D_POVRCH_HRANICE", Commands.currentCulture), ltr.Color.ColorValue.R, ltr.Color.ColorValue.G, ltr.Color.ColorValue.B,
                                 Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.TransactionManager, Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Database);
@@ -284,60 +285,69 @@ namespace CivilTools2013
                             Point3d end = item.l.EndPoint;
                             Vector3d dir = item.l.Delta;
 
-                            //hlada ti linie ktore su prepojene 
-                            foreach (ExplodeLines item2 in listLines)
+                            //hlada ti linie ktore su prepojene, kym sa nejaka pripaja
+                            bool joined;
+                            do
                             {
-                                if (item2.isUsed)
-                                    continue;
+                                joined = false;
+                                foreach (ExplodeLines item2 in listLines)
+                                {
+                                    if (item2.isUsed)
+                                        continue;
 
                              
 
 
-                                // The angle is computed but never consulted; joining depends only
-                                // on shared endpoints.
-                                double angle = item2.l.Delta.GetAngleTo(dir);
+                                    // The angle is computed but never consulted; joining depends only
+                                    // on shared endpoints.
+                                    double angle = item2.l.Delta.GetAngleTo(dir);
 
-                                // su v jednom smere
-                                // bod start co sa ziadne neberie
-                                //  end.IsEqualTo(item.l.EndPoint) je to iste veci ako angle je 180
-                                //  <----------
-                                //              --------------->
-                                if (start.IsEqualTo(item2.l.StartPoint))
-                                {
-                                    points.Insert(0, new Point2d(item2.l.EndPoint.X, item2.l.EndPoint.Y));
-                                    item2.isUsed = true;
-                                    start = item2.l.EndPoint;                        
+                                    // su v jednom smere
+                                    // bod start co sa ziadne neberie
+                                    //  end.IsEqualTo(item.l.EndPoint) je to iste veci ako angle je 180
+                                    //  <----------
+                                    //              --------------->
+                                    if (start.IsEqualTo(item2.l.StartPoint))
+                                    {
+                                        points.Insert(0, new Point2d(item2.l.EndPoint.X, item2.l.EndPoint.Y));
+                                        item2.isUsed = true;
+                                        start = item2.l.EndPoint;                        
+                                        joined = true;
+
+                                    }
+                                    else if (start.IsEqualTo(item2.l.EndPoint))
+                                    {
+                                        points.Insert(0, new Point2d(item2.l.StartPoint.X, item2.l.StartPoint.Y));
+                                        item2.isUsed = true;
+                                        start = item2.l.StartPoint;                         
+                                        joined = true;
+
+                                    }
+                                    else if (end.IsEqualTo(item2.l.StartPoint))
+                                    {
+                                        points.Add(new Point2d(item2.l.EndPoint.X, item2.l.EndPoint.Y));
+                                        item2.isUsed = true;
+                                        end = item2.l.EndPoint;                            
+                                        joined = true;
+
+                                    }
+                                    else if (end.IsEqualTo(item2.l.EndPoint))
+                                    {
+                                        points.Add(new Point2d(item2.l.StartPoint.X, item2.l.StartPoint.Y));
+                                        item2.isUsed = true;
+                                        end = item2.l.StartPoint;                               
+                                        joined = true;
+
+                                    }
+                                    else // su pre seba 
+                                    {
+                                        //  end.IsEqualTo(item.l.StartPoint) je to iste veci ako angle angle je 0
+                                        //  >---------------->
+                                        //               --------------->
+                                    }
 
                                 }
-                                else if (start.IsEqualTo(item2.l.EndPoint))
-                                {
-                                    points.Insert(0, new Point2d(item2.l.StartPoint.X, item2.l.StartPoint.Y));
-                                    item2.isUsed = true;
-                                    start = item2.l.StartPoint;                         
-
-                                }
-                                else if (end.IsEqualTo(item2.l.StartPoint))
-                                {
-                                    points.Add(new Point2d(item2.l.EndPoint.X, item2.l.EndPoint.Y));
-                                    item2.isUsed = true;
-                                    end = item2.l.EndPoint;                            
-
-                                }
-                                else if (end.IsEqualTo(item2.l.EndPoint))
-                                {
-                                    points.Add(new Point2d(item2.l.StartPoint.X, item2.l.StartPoint.Y));
-                                    item2.isUsed = true;
-                                    end = item2.l.StartPoint;                               
-
-                                }
-                                else // su pre seba 
-                                {
-                                    //  end.IsEqualTo(item.l.StartPoint) je to iste veci ako angle angle je 0
-                                    //  >---------------->
-                                    //               --------------->
-                                }
-
-                            }
+                            } while (joined);
 
 
                             int i = 0;
@@ -440,6 +450,7 @@ namespace CivilTools2013
 
                              btr.AppendEntity(line);
                              tr.AddNewlyCreatedDBObject(line, true);
+                             l.Dispose();
                         }
 
                         // Exploded 2D polylines are new objects not yet in the database, so after
@@ -492,6 +503,7 @@ namespace CivilTools2013
                              
                              btr.AppendEntity(pl);
                              tr.AddNewlyCreatedDBObject(pl, true);
+                             poly3d.Dispose();
                         }
                         gradingCount++;
                     }
@@ -528,7 +540,7 @@ namespace CivilTools2013
                                     LayerTableRecord ltr = line.LayerId.GetObject(OpenMode.ForRead) as LayerTableRecord;
 
                                     //vytvori layer a priradi to ako lini layer
-                                    line.LayerId = AutoCadUtils.getLayer(Commands.resMan.GetString("CONVERT_TO2D_2D_KORIDOR_POPIS", Commands.currentCulture), line.Color.ColorValue.R, line.Color.ColorValue.G, line.Color.ColorValue.B,
+                                    line.LayerId = AutoCadUtils.getLayer(Commands.resMan.GetString("CONVERT_TO2D_2D_KORIDOR_POPIS", Commands.currentCulture), ltr.Color.ColorValue.R, ltr.Color.ColorValue.G, ltr.Color.ColorValue.B,
                                         Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.TransactionManager, Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Database);
                                     // nastavi aby farbu malo podla layeru
                                     line.ColorIndex = 256;
@@ -543,15 +555,15 @@ namespace CivilTools2013
                                     DBObjectCollection tempObjects3 = new DBObjectCollection();
                                     // z mtextu robi dbtext
                                     mText.Explode(tempObjects3);
-                                    DBText dbText = tempObjects3[0] as DBText;
+                                    foreach (DBText dbText in tempObjects3.OfType<DBText>())
+                                    {
+                                        dbText.LayerId = AutoCadUtils.getLayer(Commands.resMan.GetString("CONVERT_TO2D_2D_KORIDOR_POPIS", Commands.currentCulture), ltr.Color.ColorValue.R, ltr.Color.ColorValue.G, ltr.Color.ColorValue.B,
+                                            Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.TransactionManager, Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Database);
 
-                                    dbText.LayerId = AutoCadUtils.getLayer(Commands.resMan.GetString("CONVERT_TO2D_2D_KORIDOR_POPIS", Commands.currentCulture), ltr.Color.ColorValue.R, ltr.Color.ColorValue.G, ltr.Color.ColorValue.B,
-                                        Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.TransactionManager, Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Database);
-
-                                    dbText.ColorIndex = 256;
-                                    btr.AppendEntity(dbText);
-                                    tr.AddNewlyCreatedDBObject(dbText, true);
-                                    
+                                        dbText.ColorIndex = 256;
+                                        btr.AppendEntity(dbText);
+                                        tr.AddNewlyCreatedDBObject(dbText, true);
+                                    }
                                 }
                             }
 

@@ -22,7 +22,7 @@ namespace CivilTools2013.Tests
 
             ObjectId surfaceLayer = Plugin.Layer(doc, "C-TOPO", 90, 60, 30);
             var surface = new TinSurface { LayerId = surfaceLayer };
-            surface.Border.Add(Polyline3d(false, P(0, 0, 10), P(50, 0, 11), P(50, 50, 12)));
+            surface.Border.Add(Polyline3d(true, P(0, 0, 10), P(50, 0, 11), P(50, 50, 12)));
             surface.Border[0].LayerId = surfaceLayer;
             surface.MajorContours.Add(new Polyline { Elevation = 15, LayerId = surfaceLayer });
             surface.MinorContours.Add(new Polyline { Elevation = 14, LayerId = surfaceLayer });
@@ -68,7 +68,7 @@ namespace CivilTools2013.Tests
             ObjectId labelLayer = Plugin.Layer(doc, "C-LBL", 1, 2, 3);
             var labelBlock = new BlockReference();
             labelBlock.Parts.Add(new Line(P(60, 0, 0), P(60, 10, 0)) { LayerId = labelLayer, Color = Color.FromRgb(10, 20, 30) });
-            labelBlock.Parts.Add(new MText { Contents = "0+100.00", Location = P(60, 11, 0), LayerId = labelLayer });
+            labelBlock.Parts.Add(new MText { Contents = "0+100.00\\PSL-1", Location = P(60, 11, 0), LayerId = labelLayer });
             var labels = new SampleLineLabelGroup();
             labels.Parts.Add(labelBlock);
             Plugin.Add(doc, labels);
@@ -91,6 +91,7 @@ namespace CivilTools2013.Tests
             Assert.Empty(Plugin.ModelSpace(doc).OfType<Polyline3d>());
             Polyline border = Single<Polyline>(created, "2D_SURFACE_BORDER");
             Assert.Equal(new[] { new Point2d(0, 0), new Point2d(50, 0), new Point2d(50, 50) }, Vertices(border));
+            Assert.True(border.Closed);
             AssertLayerColor(border, 90, 60, 30);
             Assert.Equal(0, Single<Polyline>(created, "2D_SURFACE_MAJOR_CONTOURS").Elevation);
             Assert.Equal(0, Single<Polyline>(created, "2D_SURFACE_MINOR_CONTOURS").Elevation);
@@ -116,8 +117,8 @@ namespace CivilTools2013.Tests
 
             Line labelLine = Single<Line>(created, "2D_CORRIDOR_LABELS");
             Assert.Equal(P(60, 10, 0), labelLine.EndPoint);
-            Assert.Equal("0+100.00", Single<DBText>(created, "2D_CORRIDOR_LABELS").TextString);
-            AssertLayerColor(labelLine, 10, 20, 30);
+            Assert.Equal(new[] { "0+100.00", "SL-1" }, created.OfType<DBText>().Where(t => Layer(t) == "2D_CORRIDOR_LABELS").Select(t => t.TextString));
+            AssertLayerColor(labelLine, 1, 2, 3);
 
             Assert.Equal(new[]
             {
@@ -125,7 +126,7 @@ namespace CivilTools2013.Tests
                 "2D_SURFACE_MAJOR_CONTOURS", "2D_SURFACE_MINOR_CONTOURS", "2D_CORRIDOR_SVAHOVE_ZNACKY", "2D_CORRIDOR_ETW",
                 "2D_CORRIDOR_Daylight", "2D_GRADING", "2D_CORRIDOR_LABELS",
             }, Plugin.LayerNames(doc));
-            Assert.Equal(13, created.Count);
+            Assert.Equal(14, created.Count);
         }
 
         [Fact]

@@ -96,6 +96,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal virtual IEnumerable<DBObject> SubObjects => Enumerable.Empty<DBObject>();
 
         public void Erase() => IsErased = true;
+
+        // Stand-in: an object holds nothing outside managed memory to release.
+        public void Dispose()
+        {
+        }
     }
 
     public class Database

@@ -63,9 +63,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point3d Location { get; set; }
         public string Contents { get; set; }
 
+        // One text for each line; a line break is written \P in the contents.
         public override void Explode(DBObjectCollection entitySet)
         {
-            entitySet.Add(new DBText { Position = Location, TextString = Contents, LayerId = LayerId, Color = Color });
+            foreach (string line in Contents.Split(new[] { "\\P" }, System.StringSplitOptions.None))
+                entitySet.Add(new DBText { Position = Location, TextString = line, LayerId = LayerId, Color = Color });
         }
     }
 
@@ -92,6 +94,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public double Elevation { get; set; }
         public int NumberOfVertices => vertices.Count;
+        public bool Closed { get; set; }
 
         public void AddVertexAt(int index, Point2d pt, double bulge, double startWidth, double endWidth) => vertices.Insert(index, pt);
 
