@@ -297,7 +297,6 @@ namespace CivilTools2013
             var cuiFilePath = Path.GetDirectoryName(assemblyPart) + "\\CivilTools2013.cuix";
             var cs = new CustomizationSection(cuiFilePath);
 
-            var ourPanel = cs.getPanel("RBN_190_05991");
             RibbonPanelSource ourPanel1 = GetRibbonPanel(cs, "RBN_190_05991");
             if (MyFlag)
             {

@@ -10,8 +10,6 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.Civil.DatabaseServices;
 using Autodesk.Civil.ApplicationServices;
-using System.Windows.Forms;
-using Autodesk.AutoCAD.Interop;
 
 
 
@@ -26,10 +24,6 @@ namespace CivilTools2013
         
         public void CONVERT_TO2D()
         {
-            Autodesk.AutoCAD.Interop.AcadApplication ap =
-          (Autodesk.AutoCAD.Interop.AcadApplication)Autodesk.AutoCAD.ApplicationServices.Application.AcadApplication;
-        
-
             Autodesk.Civil.ApplicationServices.
              CivilDocument cdoc = Autodesk.Civil.ApplicationServices.
                                     CivilApplication.
@@ -99,10 +93,6 @@ namespace CivilTools2013
                             // in the same order, k giving each new vertex's index; the 3D source
                             // is erased afterwards so only the flat copy stays.
                             int k = 0;
-                            var enumerator = mp.GetEnumerator();
-                            enumerator.MoveNext();
-                            var X = enumerator.Current;
-
                             foreach (ObjectId vertexId in mp)
                             {
                                 PolylineVertex3d vertex = vertexId.GetObject(OpenMode.ForRead) as PolylineVertex3d;
@@ -203,8 +193,6 @@ namespace CivilTools2013
                         //hladat vsetky featureLine
                         foreach (Baseline bs in corr.Baselines)
                         {
-                            BaselineFeatureLines blfl = bs.MainBaselineFeatureLines;
-
                             foreach (FeatureLineCollection featureLines in bs.MainBaselineFeatureLines.FeatureLineCollectionMap)
                             {
                                 foreach (CorridorFeatureLine fl in featureLines)
@@ -283,7 +271,6 @@ namespace CivilTools2013
 
                             Point3d start = item.l.StartPoint;
                             Point3d end = item.l.EndPoint;
-                            Vector3d dir = item.l.Delta;
 
                             //hlada ti linie ktore su prepojene, kym sa nejaka pripaja
                             bool joined;
@@ -297,10 +284,6 @@ namespace CivilTools2013
 
                              
 
-
-                                    // The angle is computed but never consulted; joining depends only
-                                    // on shared endpoints.
-                                    double angle = item2.l.Delta.GetAngleTo(dir);
 
                                     // su v jednom smere
                                     // bod start co sa ziadne neberie
@@ -361,16 +344,12 @@ namespace CivilTools2013
                             // none matches it stays empty and the plain corridor layer name is
                             // used.
                             string codeName = "";
-                            System.Drawing.Color color = new System.Drawing.Color();
                             foreach (Baseline bs in corr.Baselines)
                             {
-                                BaselineFeatureLines blfl = bs.MainBaselineFeatureLines;
-
                                 foreach (FeatureLineCollection featureLines in bs.MainBaselineFeatureLines.FeatureLineCollectionMap)
                                 {
                                     foreach (CorridorFeatureLine fl in featureLines)
                                     {
-                                        bool IsEdge = false;
                                         foreach (FeatureLinePoint point in fl.FeatureLinePoints)
                                         {
                                             // Start and end here are the moved chain ends, not the
@@ -379,7 +358,6 @@ namespace CivilTools2013
                                             if (start.IsEqualTo(point.XYZ) || end.IsEqualTo(point.XYZ))
                                             {
                                                 codeName = fl.CodeName;
-                                                IsEdge = true;
                                             }
                                         }
                                     }
@@ -405,8 +383,7 @@ namespace CivilTools2013
                 }
 
 
-               Autodesk.AutoCAD.ApplicationServices.Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument as Autodesk.AutoCAD.ApplicationServices.
-                                            Document;
+               Autodesk.AutoCAD.ApplicationServices.Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
                 Editor ed = doc.Editor; //Creates a selection filter for grading objects
                 // DXF group code 0 filters by entity type name; SelectAll searches the whole
                 // drawing without prompting.
@@ -414,7 +391,6 @@ namespace CivilTools2013
                 Autodesk.AutoCAD.EditorInput.SelectionFilter selFilter = new Autodesk.AutoCAD.EditorInput.SelectionFilter(typedVal);
                 Autodesk.AutoCAD.EditorInput.PromptSelectionResult selRes = ed.SelectAll(selFilter);//Checks if selected nothing
 
-                int gradingCount = 1;
                 // Status is not OK when nothing matches, so a drawing with no grading objects
                 // skips this block.
                 if (selRes.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.OK)
@@ -428,13 +404,6 @@ namespace CivilTools2013
                         //Creates a DBObjectCollection
                         DBObjectCollection tempObjects = new DBObjectCollection();
                         grading.Explode(tempObjects);
-                        foreach (DBObject o in tempObjects)
-                        {
-                            if (o is Autodesk.AutoCAD.DatabaseServices.Line)
-                            {
-                                Autodesk.AutoCAD.DatabaseServices.Line line = o as Autodesk.AutoCAD.DatabaseServices.Line;
-                            }
-                        }
                         // Grading lines are recreated as new lines at Z 0 rather than reused, and
                         // take the grading's layer colour through ByLayer.
                         foreach (Autodesk.AutoCAD.DatabaseServices.Line l in tempObjects.OfType<Autodesk.AutoCAD.DatabaseServices.Line>().ToList())
@@ -505,7 +474,6 @@ namespace CivilTools2013
                              tr.AddNewlyCreatedDBObject(pl, true);
                              poly3d.Dispose();
                         }
-                        gradingCount++;
                     }
 
                 }

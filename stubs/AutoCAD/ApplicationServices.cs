@@ -32,13 +32,6 @@ namespace Autodesk.AutoCAD.Runtime
     }
 }
 
-namespace Autodesk.AutoCAD.Interop
-{
-    public class AcadApplication
-    {
-    }
-}
-
 namespace Autodesk.AutoCAD.ApplicationServices
 {
     public class Document
@@ -80,7 +73,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
     public static class Application
     {
         public static DocumentCollection DocumentManager => Core.Application.DocumentManager;
-        public static object AcadApplication { get; } = new Interop.AcadApplication();
 
         public static void LoadPartialMenu(string fileName) => Console.WriteLine("Partial menu loaded: " + fileName);
 

@@ -24,7 +24,7 @@ namespace Autodesk.AutoCAD.Customization
         public MenuGroup MenuGroup { get; }
         public bool IsModified { get; internal set; }
 
-        public RibbonPanelSource getPanel(string panelId)
+        internal RibbonPanelSource GetPanel(string panelId)
         {
             XElement panel = document.Root.Elements("RibbonPanelSource").FirstOrDefault(e => (string)e.Attribute("Id") == panelId);
             return panel == null ? null : new RibbonPanelSource(this, panel);
@@ -51,7 +51,7 @@ namespace Autodesk.AutoCAD.Customization
     public static class RibbonRoot
     {
         public static RibbonPanelSource FindPanelSource(Collection<CustomizationSection> sections, string menuGroupName, string panelId) =>
-            sections.Where(s => s.MenuGroup.Name == menuGroupName).Select(s => s.getPanel(panelId)).FirstOrDefault(p => p != null);
+            sections.Where(s => s.MenuGroup.Name == menuGroupName).Select(s => s.GetPanel(panelId)).FirstOrDefault(p => p != null);
     }
 
     public class RibbonItem

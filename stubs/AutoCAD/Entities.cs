@@ -85,7 +85,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public Point3d StartPoint { get; set; }
         public Point3d EndPoint { get; set; }
-        public Vector3d Delta => EndPoint - StartPoint;
     }
 
     public class Polyline : Entity

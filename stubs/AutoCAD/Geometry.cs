@@ -54,11 +54,5 @@ namespace Autodesk.AutoCAD.Geometry
         public double Y { get; }
         public double Z { get; }
         public double Length => Math.Sqrt(X * X + Y * Y + Z * Z);
-
-        public double GetAngleTo(Vector3d vector)
-        {
-            double cos = (X * vector.X + Y * vector.Y + Z * vector.Z) / (Length * vector.Length);
-            return Math.Acos(Math.Max(-1.0, Math.Min(1.0, cos)));
-        }
     }
 }
