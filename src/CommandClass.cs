@@ -82,7 +82,7 @@ namespace CivilTools2013
         [CommandMethod("csct_explode_sectionview", CommandFlags.Session | CommandFlags.Modal)]
         public void csct_explode_sectionview()
         {
-            Command_EXPLODE_SECTIONVIEW EXPSW;
+            Command_EXPLODE_SECTIONVIEW cmd;
             if (!isLicenceValid.HasValue)
             {
                 if (checkLicense32())
@@ -97,8 +97,8 @@ namespace CivilTools2013
             if (isLicenceValid.Value)
             {
 
-                EXPSW = new Command_EXPLODE_SECTIONVIEW();
-                EXPSW.EXPLODE_SECTIONVIEW();
+                cmd = new Command_EXPLODE_SECTIONVIEW();
+                cmd.EXPLODE_SECTIONVIEW();
             }
         }
 
@@ -297,19 +297,19 @@ namespace CivilTools2013
             var cuiFilePath = Path.GetDirectoryName(assemblyPart) + "\\CivilTools2013.cuix";
             var cs = new CustomizationSection(cuiFilePath);
 
-            RibbonPanelSource ourPanel1 = GetRibbonPanel(cs, "RBN_190_05991");
+            RibbonPanelSource surfacePanel = GetRibbonPanel(cs, "RBN_190_05991");
             if (MyFlag)
             {
-                ourPanel1.Text = "Povrch";
+                surfacePanel.Text = "Povrch";
             }
             else
             {
-                ourPanel1.Text = "Surface";
+                surfacePanel.Text = "Surface";
             }
-            RibbonItem test = ourPanel1.FindItem("RBN_190_680FA");
-            if (test != null)
+            RibbonItem textsTo3DItem = surfacePanel.FindItem("RBN_190_680FA");
+            if (textsTo3DItem != null)
             {
-                var button = test as RibbonCommandButton;
+                var button = textsTo3DItem as RibbonCommandButton;
                 var menuMacro = button.GetMenuMacro();
                 if (MyFlag)
                 {
@@ -324,10 +324,10 @@ namespace CivilTools2013
                     button.Text = "2D texts\nto 3D";
                 }
             }
-            RibbonItem test1 = ourPanel1.FindItem("RBN_190_A351B");
-            if (test1 != null)
+            RibbonItem surfacePointsItem = surfacePanel.FindItem("RBN_190_A351B");
+            if (surfacePointsItem != null)
             {
-                var button = test1 as RibbonCommandButton;
+                var button = surfacePointsItem as RibbonCommandButton;
                 var menuMacro = button.GetMenuMacro();
                 if (MyFlag)
                 {
@@ -342,10 +342,10 @@ namespace CivilTools2013
                     button.Text = "COGO points\nfrom surface";
                 }
             }
-            RibbonItem test2 = ourPanel1.FindItem("RBN_190_F7E26");
-            if (test2 != null)
+            RibbonItem contourElevationsItem = surfacePanel.FindItem("RBN_190_F7E26");
+            if (contourElevationsItem != null)
             {
-                var button = test2 as RibbonCommandButton;
+                var button = contourElevationsItem as RibbonCommandButton;
                 var menuMacro = button.GetMenuMacro();
                 if (MyFlag)
                 {
@@ -360,19 +360,19 @@ namespace CivilTools2013
                     button.Text = "Change elevations of contours";
                 }
             }
-            RibbonPanelSource ourPanel2 = GetRibbonPanel(cs, "RBN_190_0A872");
+            RibbonPanelSource alignmentPanel = GetRibbonPanel(cs, "RBN_190_0A872");
             if (MyFlag)
             {
-                ourPanel2.Text = "Trasa";
+                alignmentPanel.Text = "Trasa";
             }
             else
             {
-                ourPanel2.Text = "Alignment";
+                alignmentPanel.Text = "Alignment";
             }
-            RibbonItem test3 = ourPanel2.FindItem("RBN_190_65490");
-            if (test3 != null)
+            RibbonItem wideningItem = alignmentPanel.FindItem("RBN_190_65490");
+            if (wideningItem != null)
             {
-                var button = test3 as RibbonCommandButton;
+                var button = wideningItem as RibbonCommandButton;
                 var menuMacro = button.GetMenuMacro();
                 if (MyFlag)
                 {
@@ -388,19 +388,19 @@ namespace CivilTools2013
                 }
             }
 
-            RibbonPanelSource ourPanel3 = GetRibbonPanel(cs, "RBN_190_F64CD");
+            RibbonPanelSource sampleLinesPanel = GetRibbonPanel(cs, "RBN_190_F64CD");
             if (MyFlag)
             {
-                ourPanel3.Text = "SPR";
+                sampleLinesPanel.Text = "SPR";
             }
             else
             {
-                ourPanel3.Text = "Sample lines";
+                sampleLinesPanel.Text = "Sample lines";
             }
-            RibbonItem test4 = ourPanel3.FindItem("RBN_190_7A6B2");
-            if (test4 != null)
+            RibbonItem renameItem = sampleLinesPanel.FindItem("RBN_190_7A6B2");
+            if (renameItem != null)
             {
-                var button = test4 as RibbonCommandButton;
+                var button = renameItem as RibbonCommandButton;
                 var menuMacro = button.GetMenuMacro();
                 if (MyFlag)
                 {
@@ -416,19 +416,19 @@ namespace CivilTools2013
                 }
             }
 
-            RibbonPanelSource ourPanel4 = GetRibbonPanel(cs, "RBN_190_233D7");
+            RibbonPanelSource crossSectionsPanel = GetRibbonPanel(cs, "RBN_190_233D7");
             if (MyFlag)
             {
-                ourPanel4.Text = "Příčné řezy";
+                crossSectionsPanel.Text = "Příčné řezy";
             }
             else
             {
-                ourPanel4.Text = "Cross sections";
+                crossSectionsPanel.Text = "Cross sections";
             }
-            RibbonItem test5 = ourPanel4.FindItem("RBN_190_FC3C5");
-            if (test5 != null)
+            RibbonItem extractSectionViewItem = crossSectionsPanel.FindItem("RBN_190_FC3C5");
+            if (extractSectionViewItem != null)
             {
-                var button = test5 as RibbonCommandButton;
+                var button = extractSectionViewItem as RibbonCommandButton;
                 var menuMacro = button.GetMenuMacro();
                 if (MyFlag)
                 {
@@ -444,19 +444,19 @@ namespace CivilTools2013
                 }
             }
 
-            RibbonPanelSource ourPanel5 = GetRibbonPanel(cs, "RBN_190_E6AE3");
+            RibbonPanelSource utilitiesPanel = GetRibbonPanel(cs, "RBN_190_E6AE3");
             if (MyFlag)
             {
-                ourPanel5.Text = "Další nástroje a funkce";
+                utilitiesPanel.Text = "Další nástroje a funkce";
             }
             else
             {
-                ourPanel5.Text = "Utilities";
+                utilitiesPanel.Text = "Utilities";
             }
-            RibbonItem test6 = ourPanel5.FindItem("RBN_190_01E73");
-            if (test6 != null)
+            RibbonItem flattenItem = utilitiesPanel.FindItem("RBN_190_01E73");
+            if (flattenItem != null)
             {
-                var button = test6 as RibbonCommandButton;
+                var button = flattenItem as RibbonCommandButton;
                 var menuMacro = button.GetMenuMacro();
                 if (MyFlag)
                 {
@@ -472,10 +472,10 @@ namespace CivilTools2013
                 }
             }
 
-            RibbonItem test7 = ourPanel5.FindItem("RBN_190_86AEC");
-            if (test7 != null)
+            RibbonItem implodeItem = utilitiesPanel.FindItem("RBN_190_86AEC");
+            if (implodeItem != null)
             {
-                var button = test7 as RibbonCommandButton;
+                var button = implodeItem as RibbonCommandButton;
                 var menuMacro = button.GetMenuMacro();
                 if (MyFlag)
                 {
@@ -491,10 +491,10 @@ namespace CivilTools2013
                 }
             }
 
-            RibbonItem test8 = ourPanel5.FindItem("RBN_190_C1599");
-            if (test8 != null)
+            RibbonItem measureItem = utilitiesPanel.FindItem("RBN_190_C1599");
+            if (measureItem != null)
             {
-                var button = test8 as RibbonCommandButton;
+                var button = measureItem as RibbonCommandButton;
                 var menuMacro = button.GetMenuMacro();
                 if (MyFlag)
                 {
@@ -510,19 +510,19 @@ namespace CivilTools2013
                 }
             }
 
-            RibbonPanelSource ourPanel6 = GetRibbonPanel(cs, "RBN_190_FB602");
+            RibbonPanelSource onlinePanel = GetRibbonPanel(cs, "RBN_190_FB602");
             if (MyFlag)
             {
-                ourPanel6.Text = "Online";
+                onlinePanel.Text = "Online";
             }
             else
             {
-                ourPanel6.Text = "Online";
+                onlinePanel.Text = "Online";
             }
-            RibbonItem test9 = ourPanel6.FindItem("RBN_190_FB59D");
-            if (test9 != null)
+            RibbonItem helpItem = onlinePanel.FindItem("RBN_190_FB59D");
+            if (helpItem != null)
             {
-                var button = test9 as RibbonCommandButton;
+                var button = helpItem as RibbonCommandButton;
                 var menuMacro = button.GetMenuMacro();
                 if (MyFlag)
                 {
@@ -538,10 +538,10 @@ namespace CivilTools2013
                 }
             }
 
-            RibbonItem test10 = ourPanel6.FindItem("RBN_190_30F71");
-            if (test10 != null)
+            RibbonItem helpdeskItem = onlinePanel.FindItem("RBN_190_30F71");
+            if (helpdeskItem != null)
             {
-                var button = test10 as RibbonCommandButton;
+                var button = helpdeskItem as RibbonCommandButton;
                 var menuMacro = button.GetMenuMacro();
                 if (MyFlag)
                 {

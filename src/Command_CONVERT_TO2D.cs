@@ -83,30 +83,30 @@ namespace CivilTools2013
 
                     foreach (ObjectId surfaceItemId in borderIds)
                     {
-                        Polyline3d mp = surfaceItemId.GetObject(OpenMode.ForWrite) as Polyline3d;
+                        Polyline3d border3d = surfaceItemId.GetObject(OpenMode.ForWrite) as Polyline3d;
 
-                        if (mp != null)
+                        if (border3d != null)
                         {
-                            LayerTableRecord ltr = mp.LayerId.GetObject(OpenMode.ForRead) as LayerTableRecord;
+                            LayerTableRecord ltr = border3d.LayerId.GetObject(OpenMode.ForRead) as LayerTableRecord;
                             Polyline pl = new Polyline();
                             // The border 3D polyline is copied vertex by vertex into a 2D polyline
                             // in the same order, k giving each new vertex's index; the 3D source
                             // is erased afterwards so only the flat copy stays.
                             int k = 0;
-                            foreach (ObjectId vertexId in mp)
+                            foreach (ObjectId vertexId in border3d)
                             {
                                 PolylineVertex3d vertex = vertexId.GetObject(OpenMode.ForRead) as PolylineVertex3d;
 
                                 pl.AddVertexAt(k, new Point2d(vertex.Position.X, vertex.Position.Y), 0.0, 0, 0);
                                 k++;
                             }
-                            pl.Closed = mp.Closed;
-                            pl.Color = mp.Color;
+                            pl.Closed = border3d.Closed;
+                            pl.Color = border3d.Color;
                             pl.LayerId = AutoCadUtils.getLayer(Commands.resMan.GetString("CONVERT_TO2D_2D_POVRCH_HRANICE", Commands.currentCulture), ltr.Color.ColorValue.R, ltr.Color.ColorValue.G, ltr.Color.ColorValue.B,
                                 Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.TransactionManager, Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Database);
                             btr.AppendEntity(pl);
                             tr.AddNewlyCreatedDBObject(pl, true);
-                            mp.Erase();
+                            border3d.Erase();
                         }
                         else
                         {
@@ -443,14 +443,13 @@ namespace CivilTools2013
                             Polyline pl = new Polyline();
 
                             int j = 0;
-                            PolylineVertex3d lastItem = null;
+                            PolylineVertex3d firstVertex = null;
                             
-                            // Vertices are copied in order; lastItem holds the first vertex even
-                            // though its name suggests otherwise.
+                            // Vertices are copied in order; firstVertex closes the copy of a closed polyline.
                             foreach (PolylineVertex3d item in poly3d)
                             {
                                 if (j == 0)
-                                    lastItem = item;
+                                    firstVertex = item;
 
                                 pl.AddVertexAt(j, new Point2d(item.Position.X, item.Position.Y), 0.0, 0, 0);
                                 j++;
@@ -459,7 +458,7 @@ namespace CivilTools2013
                             //ak je polyline closed.
                             if (poly3d.Closed)
                             {
-                                pl.AddVertexAt(j, new Point2d(lastItem.Position.X, lastItem.Position.Y), 0.0, 0, 0);
+                                pl.AddVertexAt(j, new Point2d(firstVertex.Position.X, firstVertex.Position.Y), 0.0, 0, 0);
                             }
 
                             // sa rovna svojej rovine  
@@ -488,12 +487,12 @@ namespace CivilTools2013
                     foreach (ObjectId temp in new Autodesk.AutoCAD.DatabaseServices.ObjectIdCollection((selRes.Value.GetObjectIds())))
                     {
                         DBObject tempObject = temp.GetObject(OpenMode.ForWrite);
-                        SampleLineLabelGroup slandlabel = tempObject as SampleLineLabelGroup;
+                        SampleLineLabelGroup labelGroup = tempObject as SampleLineLabelGroup;
 
 
                         DBObjectCollection tempObjects = new DBObjectCollection();
                         //Explodes the labeling object
-                        slandlabel.Explode(tempObjects);
+                        labelGroup.Explode(tempObjects);
                         foreach (DBObject t in tempObjects)
                         {
                             //Explodes the block reference
